@@ -8,7 +8,7 @@ using Android.Content;
 using Plugin.Toasts;
 using Xamarin.Forms;
 using ZXing.Net.Mobile.Forms.Android;
-using Obvatra.WebApiIntefaces;
+using Obvatra.WebApiIntefacesApp;
 
 namespace SolneVo.Droid
 {

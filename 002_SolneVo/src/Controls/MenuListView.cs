@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Xamarin.Forms;
 using Obvatra.WebApiIntefacesApp.V2.Res;
-using Obvatra.WebApiIntefacesApp.V2.Manager;
 
 namespace SolneVo.Controls
 {

@@ -125,11 +125,11 @@ namespace SolneVo.Pages
 							// customer's latest stream update exactly.
 							if(lastclick==null || App.Sync.loggedInCustomer.AppStreamLastUpdate.Value!=lastclick)
 							{
-								AppStreamIcon.Icon=ImageSource.FromFile("appstreamnew.png");
+								AppStreamIcon.Icon=(FileImageSource)ImageSource.FromFile("appstreamnew.png");
 							}
 							else
 							{
-								AppStreamIcon.Icon=ImageSource.FromFile("appstreamnormal.png");
+								AppStreamIcon.Icon=(FileImageSource)ImageSource.FromFile("appstreamnormal.png");
 							}
 						});
 
@@ -169,7 +169,7 @@ namespace SolneVo.Pages
 			Device.BeginInvokeOnMainThread(()=>{
 				Settings.LastAppStreamClick=App.Sync.loggedInCustomer.AppStreamLastUpdate.Value;
 				DateTime? lastclick = Settings.LastAppStreamClick;
-				AppStreamIcon.Icon=ImageSource.FromFile("appstreamnormal.png");
+				AppStreamIcon.Icon=(FileImageSource)ImageSource.FromFile("appstreamnormal.png");
 			});
 
 			await Go (this, "appstream.app");

@@ -1,24 +1,19 @@
 using System;
 using System.Linq;
 
-using SolneVo.Config;
 using SolneVo.Helpers;
 using SolneVo.Service;
 
 using Plugin.Toasts;
 
 using Xamarin.Forms;
-using SolneVo.Interfaces;
 
 using ZXing.Net.Mobile.Forms;
 
 using Obvatra.WebApiIntefacesApp.V2;
 using Obvatra.WebApiIntefacesApp.V2.Res;
 using Obvatra.WebApiIntefacesApp.V2.Req;
-using SolneVo.Models;
-using SolneVo.ViewModel;
 
-using System.Diagnostics;
 
 
 namespace SolneVo.Pages

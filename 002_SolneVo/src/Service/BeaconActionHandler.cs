@@ -1,4 +1,5 @@
 using SolneVo.Helpers;
+using Obvatra.WebApiIntefacesApp.V2;
 using Obvatra.WebApiIntefacesApp.V2.Req;
 using Obvatra.WebApiIntefacesApp.V2.Res;
 using SolneVo.Pages;
