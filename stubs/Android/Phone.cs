@@ -208,18 +208,25 @@ namespace Android.StandIn
 				case "tap": Tap(arg, master, page); break;
 				case "type":
 					var t = arg.Split(' ', 2);
-					Visible(page).OfType<Entry>().ElementAt(int.Parse(t[0]) - 1).Text = t.Length > 1 ? t[1] : "";
+					var entry = Visible(page).OfType<Entry>().ElementAtOrDefault(int.Parse(t[0]) - 1);
+					if (entry == null) Show("[device] no such entry");
+					else entry.Text = t.Length > 1 ? t[1] : "";
 					break;
 				case "toggle":
-					var s = Visible(page).OfType<Switch>().ElementAt(int.Parse(arg) - 1);
-					if (s.IsEnabled) s.IsToggled = !s.IsToggled;
+					var s = Visible(page).OfType<Switch>().ElementAtOrDefault(int.Parse(arg) - 1);
+					if (s == null) Show("[device] no such switch");
+					else if (s.IsEnabled) s.IsToggled = !s.IsToggled;
 					break;
 				case "back":
 					if (master != null && master.IsPresented) master.IsPresented = false;
 					else if (page?.Navigation.NavigationStack.Count > 1) page.Navigation.PopAsync();
 					break;
 				case "menu": if (master != null) master.IsPresented = true; break;
-				case "link": FollowLink(Visible(page).OfType<WebView>().First(), arg); break;
+				case "link":
+					var web = Visible(page).OfType<WebView>().FirstOrDefault();
+					if (web == null) Show("[device] no web page open");
+					else FollowLink(web, arg);
+					break;
 				case "camera": Camera(page, arg); break;
 				case "beacons": Beacons(arg.Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
 				case "notification":

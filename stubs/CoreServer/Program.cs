@@ -30,6 +30,7 @@ public static class CoreServerHost
 
         var app = builder.Build();
         var d = CoreData.Load(AppContext.BaseDirectory);
+        ((IApplicationBuilder)app).Properties["data"] = d;
         Map(app, d);
         return app;
     }
@@ -182,7 +183,7 @@ public static class CoreServerHost
         {
             string full = Path.GetFullPath(Path.Combine(d.FilesDir, path ?? ""));
             bool ok = full.StartsWith(d.FilesDir + Path.DirectorySeparatorChar) && File.Exists(full);
-            Log("GET", "files/" + path, null, ok ? "Datei geliefert" : "nicht gefunden (404)");
+            Log(d, "GET", "files/" + path, null, ok ? "Datei geliefert" : "nicht gefunden (404)");
             if (!ok) return Results.NotFound();
             if (!new FileExtensionContentTypeProvider().TryGetContentType(full, out var type)) type = "application/octet-stream";
             return Results.File(full, type);
@@ -191,8 +192,7 @@ public static class CoreServerHost
         app.MapGet("/{**path}", (HttpContext http) =>
         {
             string what = http.Request.Path + http.Request.QueryString;
-            lock (d.Gate) d.Visits.Add(what);
-            Log("GET", what.TrimStart('/'), null, "aufgezeichnet");
+            Log(d, "GET", what.TrimStart('/'), null, "aufgezeichnet");
             return Results.Text("OK: " + what, "text/plain; charset=utf-8");
         });
     }
@@ -251,7 +251,7 @@ public static class CoreServerHost
                 else if (res is OAResponse o) o.Errors = Err("request", "Ungültige Anfrage");
             }
 
-            Log("POST", http.Request.Path.Value.TrimStart('/'), call.Customer, Outcome(res, call.Note));
+            Log(d, "POST", http.Request.Path.Value.TrimStart('/'), call.Customer, Outcome(res, call.Note));
             http.Response.StatusCode = 200;
             http.Response.ContentType = "application/json; charset=utf-8";
             await http.Response.WriteAsync(JsonConvert.SerializeObject(res));
@@ -268,8 +268,15 @@ public static class CoreServerHost
         return "ok" + (note == null ? "" : ": " + note);
     }
 
-    static void Log(string method, string path, long? customer, string outcome) =>
-        Console.WriteLine($"{DateTime.Now:HH:mm:ss} {method} {path} Kunde={(customer?.ToString() ?? "-")} -> {outcome}");
+    static void Log(CoreData d, string method, string path, long? customer, string outcome)
+    {
+        string line = $"{method} {path} Kunde={(customer?.ToString() ?? "-")} -> {outcome}";
+        lock (d.Printed) d.Printed.Add(line);
+        Console.WriteLine($"{DateTime.Now:HH:mm:ss} {line}");
+    }
+
+    /// <summary>The lines this server has printed for its calls so far (without their time).</summary>
+    public static List<string> Printed(WebApplication app) => ((CoreData)((IApplicationBuilder)app).Properties["data"]).Printed;
 
     static Dictionary<string, string> Err(string key, string msg) => new Dictionary<string, string> { { key, msg } };
 
@@ -342,7 +349,7 @@ public static class CoreServerHost
         public List<CheckinOption> Options;
         public Dictionary<string, DateTime> NextCheckin = new Dictionary<string, DateTime>();
         public List<ReqBeaconsTransmit.ObjBeaconTransmit> Sightings = new List<ReqBeaconsTransmit.ObjBeaconTransmit>();
-        public List<string> Visits = new List<string>();
+        public List<string> Printed = new List<string>();
 
         public static CoreData Load(string dir)
         {

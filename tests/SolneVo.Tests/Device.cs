@@ -48,8 +48,21 @@ namespace SolneVo.Tests
             return output;
         }
 
+        /// How many of the server's printed call lines so far start with this (e.g. "POST api/appv2/check4updates").
+        public int Calls(string start) { var lines = CoreServerHost.Printed(Server); lock (lines) return lines.Count(l => l.StartsWith(start)); }
+
         /// The screen printed after the last touch.
         public static string LastScreen(string output) => output.Substring(output.LastIndexOf("=== "));
+
+        /// What the device printed after the given touch (its first use), up to the next touch.
+        public static string After(string output, string touch)
+        {
+            int start = output.IndexOf("> " + touch + "\n");
+            Assert.True(start >= 0, "no touch " + touch);
+            start += touch.Length + 3;
+            int end = output.IndexOf("\n> ", start);
+            return end < 0 ? output.Substring(start) : output.Substring(start, end + 1 - start);
+        }
 
         public async ValueTask DisposeAsync()
         {
