@@ -119,7 +119,7 @@ public static class CoreServerHost
         });
 
         Post<ReqNewsletterUpdate>(app, d, "api/appv2/donewsletterupdate", (call, r) =>
-            Switch(d, call, r, r.NewStatus, "Newsletter", "Der Newsletter wurde", (c, v) => c.Newsletter = v));
+            Switch(d, call, r, r.NewStatus, "Newsletter", "Der Newsletter wurde", (c, v) => c.Newsletter = v, "render/customerinfo/newsletter"));
 
         Post<ReqPushUpdate>(app, d, "api/appv2/dopushupdate", (call, r) =>
             Switch(d, call, r, r.NewStatus, "Push-Nachrichten", "Push-Nachrichten wurden", (c, v) => c.Push = v));
@@ -197,7 +197,8 @@ public static class CoreServerHost
         });
     }
 
-    static object Switch(CoreData d, Call call, NRequest r, short status, string title, string text, Action<Customer, int> set)
+    /// <summary>Stores the status; switching on may send the app to a page (e.g. the newsletter's confirmation).</summary>
+    static object Switch(CoreData d, Call call, NRequest r, short status, string title, string text, Action<Customer, int> set, string pageWhenOn = null)
     {
         var res = new ResAction();
         var c = d.Auth(r.CustomerID, r.Token, out var err);
@@ -208,6 +209,7 @@ public static class CoreServerHost
         res.ShowMessageTitle = title;
         res.ShowMessageContent = text + (status == 1 ? " eingeschaltet." : " ausgeschaltet.");
         res.ShowMessageType = ToastSuccess;
+        if (status == 1 && pageWhenOn != null) res.RedirectTo = call.BaseUrl + pageWhenOn;
         call.Note = title + " = " + status;
         return res;
     }

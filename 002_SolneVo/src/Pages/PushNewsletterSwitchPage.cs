@@ -120,6 +120,7 @@ namespace SolneVo.Pages
 						FontFamily = App.appConfig.FontFamilyA
                     },
                     stackContent2,
+                    TextResponse,
                     this.Spinner
                 }
             };
