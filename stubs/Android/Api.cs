@@ -202,7 +202,11 @@ namespace Android.Bluetooth.LE
 	public class BluetoothLeScanner
 	{
 		internal readonly List<ScanCallback> Callbacks = new List<ScanCallback>();
-		public void StartScan(ScanCallback callback) { if (!Callbacks.Contains(callback)) Callbacks.Add(callback); }
+		public void StartScan(ScanCallback callback)
+		{
+			if (!Callbacks.Contains(callback)) Callbacks.Add(callback);
+			Phone.Current.Show("[bluetooth] LE scan started");
+		}
 		public void StopScan(ScanCallback callback) => Callbacks.Remove(callback);
 	}
 }

@@ -30,10 +30,15 @@ namespace Android.StandIn
 		public bool IsIdle => queue.Count == 0 && busy == 0 && Environment.TickCount64 - lastWork > 250;
 		public Action AfterWork;
 
-		public void Post(Action a) { if (!queue.IsAddingCompleted) queue.Add(a); }
+		public void Post(Action a)
+		{
+			try { queue.Add(a); }
+			catch (InvalidOperationException) { }   // the phone is off: late timers and replies go nowhere
+		}
 		public override void Post(SendOrPostCallback d, object state) => Post(() => d(state));
 		public override SynchronizationContext CreateCopy() => this;
 		public void Stop() => queue.CompleteAdding();
+		public void Touch() => lastWork = Environment.TickCount64;   // work goes on elsewhere, e.g. a reply being read
 
 		public void Run()
 		{
@@ -80,6 +85,7 @@ namespace Android.StandIn
 		readonly ConditionalWeakTable<ScrollView, object> scrollViews = new ConditionalWeakTable<ScrollView, object>();
 		Page shown;
 		string lastScreen;
+		bool coloured;   // the side menu's labels show their colour
 		int httpInFlight;
 
 		Phone(Assembly app, TextWriter output) { this.app = app; this.output = output; }
@@ -371,7 +377,9 @@ namespace Android.StandIn
 			if (Application.MainPage is MasterDetailPage md && md.IsPresented)
 			{
 				sb.Append("--- menu ---\n");
+				coloured = true;
 				foreach (var line in Lines(md.Master)) sb.Append("  ").Append(line).Append('\n');
+				coloured = false;
 			}
 			return sb.ToString();
 		}
@@ -386,6 +394,8 @@ namespace Android.StandIn
 			if (e is ListView lv)
 			{
 				var rows = lv.ItemsSource?.Cast<object>().Count() ?? 0;
+				bool wasColoured = coloured;
+				coloured = false;
 				for (int i = 0; i < rows; i++)
 					if (lv.TemplatedItems[i] is ViewCell vc)
 					{
@@ -394,6 +404,7 @@ namespace Android.StandIn
 						var label = Visible(vc.View).OfType<Label>().FirstOrDefault();
 						lines.Add("- " + row + (label != null && !label.TextColor.IsDefault ? $"  {{{label.TextColor.ToHex()} on {colours.ToHex()}}}" : ""));
 					}
+				coloured = wasColoured;
 				return lines;
 			}
 			if (e is ScrollView sv && !scrollViews.TryGetValue(sv, out _))
@@ -416,7 +427,8 @@ namespace Android.StandIn
 			{
 				case Label l:
 					if (string.IsNullOrEmpty(l.Text)) return null;
-					return l.FontAttributes.HasFlag(FontAttributes.Italic) ? "_" + l.Text + "_" : l.Text;
+					return (l.FontAttributes.HasFlag(FontAttributes.Italic) ? "_" + l.Text + "_" : l.Text)
+						+ (coloured && !l.TextColor.IsDefault ? " {" + l.TextColor.ToHex() + "}" : "") + (l.Opacity < 1 ? " (faded)" : "");
 				case Button b: return "[ " + b.Text + " ]";
 				case Entry en:
 					var n = Visible(shown).OfType<Entry>().ToList().IndexOf(en) + 1;
@@ -462,7 +474,7 @@ namespace Android.StandIn
 		void IObserver<KeyValuePair<string, object>>.OnNext(KeyValuePair<string, object> e)
 		{
 			if (e.Key.EndsWith(".Start")) Interlocked.Increment(ref httpInFlight);
-			else if (e.Key.EndsWith(".Stop")) Interlocked.Decrement(ref httpInFlight);
+			else if (e.Key.EndsWith(".Stop")) { Main.Touch(); Interlocked.Decrement(ref httpInFlight); }
 		}
 
 		void IObserver<DiagnosticListener>.OnCompleted() { }

@@ -151,12 +151,7 @@ public static class CoreServerHost
         Post<ReqBeaconsTransmit>(app, d, "api/appv2/dobeaconstransmit", (call, r) =>
         {
             var list = r.beacons ?? new List<ReqBeaconsTransmit.ObjBeaconTransmit>();
-            foreach (var b in list)
-            {
-                d.Sightings.Add(b);
-                Console.WriteLine($"    Beacon {b.UUID} {b.Major}/{b.Minor} Count={b.Count} LastSeen={b.LastSeen:yyyy-MM-dd HH:mm:ss}");
-            }
-            call.Note = list.Count + " Beacon(s) erfasst";
+            call.Note = list.Count + " Beacon(s) erfasst" + string.Concat(list.Select(b => $", {b.UUID} {b.Major}/{b.Minor} x{b.Count} zuletzt {b.LastSeen:HH:mm:ss}"));
             return new NResponse();
         });
 
@@ -350,7 +345,6 @@ public static class CoreServerHost
         public List<QrCode> QrCodes;
         public List<CheckinOption> Options;
         public Dictionary<string, DateTime> NextCheckin = new Dictionary<string, DateTime>();
-        public List<ReqBeaconsTransmit.ObjBeaconTransmit> Sightings = new List<ReqBeaconsTransmit.ObjBeaconTransmit>();
         public List<string> Printed = new List<string>();
 
         public static CoreData Load(string dir)

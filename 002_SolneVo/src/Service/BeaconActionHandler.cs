@@ -62,7 +62,7 @@ namespace SolneVo.Service
                         }
                     }
 
-                    if (bb.Latitude != 0 && bb.Latitude != 0)
+                    if (bb.Latitude != 0 && bb.Longitude != 0)
                     {
                         // Commas are replaced so the numbers always use a dot as decimal
                         // separator, whatever the culture. Example: "[8.5,47.3,2,1.25],".
