@@ -32,12 +32,12 @@ namespace Android.Content.PM
 {
 	public enum LaunchMode { Multiple, SingleTop, SingleTask, SingleInstance }
 	[Flags] public enum ConfigChanges { Orientation = 0x80, ScreenSize = 0x400 }
-	public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1 }
+	public enum ScreenOrientation { Portrait = 1 }
 }
 
 namespace Android.Content
 {
-	[Flags] public enum ActivityFlags { NewTask = 0x10000000, ClearTop = 0x4000000, SingleTop = 0x20000000 }
+	[Flags] public enum ActivityFlags { NewTask = 0x10000000 }
 
 	public class Context
 	{
@@ -177,13 +177,11 @@ namespace Android.Bluetooth
 namespace Android.Bluetooth.LE
 {
 	public enum ScanCallbackType { AllMatches = 1 }
-	public enum ScanFailure { AlreadyStarted = 1 }
 
 	public abstract class ScanCallback
 	{
 		public virtual void OnScanResult(ScanCallbackType callbackType, ScanResult result) { }
 		public virtual void OnBatchScanResults(IList<ScanResult> results) { }
-		public virtual void OnScanFailed(ScanFailure errorCode) { }
 	}
 
 	public class ScanRecord
