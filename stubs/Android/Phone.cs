@@ -153,12 +153,12 @@ namespace Android.StandIn
 		/// Writes a line the app caused (toast, notification, alert).
 		public void Show(string line) { lock (output) output.WriteLine(line); }
 
-		/// Waits until the app is idle (no queued work, no HTTP call under way), then prints the screen.
+		/// Waits until the app is idle (no queued work, no HTTP call or other background work under way), then prints the screen.
 		void Step()
 		{
 			var until = Environment.TickCount64 + 30000;
 			do Thread.Sleep(50);
-			while ((!Main.IsIdle || httpInFlight > 0) && Environment.TickCount64 < until);
+			while ((!Main.IsIdle || httpInFlight > 0 || ThreadPool.PendingWorkItemCount > 0) && Environment.TickCount64 < until);
 			var screen = Main.Invoke(Render).TrimEnd();
 			if (screen != lastScreen) Show(lastScreen = screen);
 			lock (output) output.Flush();

@@ -106,7 +106,7 @@ namespace SolneVo.Tests
             int sentBefore = -1;
             try
             {
-                var script = new Queue<string>(new[] { b, b, "!", b, "quit" });
+                var script = new Queue<string>(new[] { "wait 1", b, b, "!", b, "quit" });   // the scan starts after the background download
                 // the phone's main thread is a thread of its own, as on a device
                 var phone = new System.Threading.Thread(() => Android.StandIn.Phone.Run(typeof(SolneVo.Droid.MainActivity).Assembly,
                     new Script(script, () => sentBefore = device.Calls("POST api/appv2/dobeaconstransmit")), output)) { IsBackground = true };
