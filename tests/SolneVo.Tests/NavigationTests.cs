@@ -19,7 +19,7 @@ namespace SolneVo.Tests
             Assert.DoesNotContain("Bitte warten", output);
             Assert.StartsWith("===   ===\n  [image]  Login  [image]  Registrieren", output);
             Assert.Equal(before + 2, device.Calls("POST api/appv2/check4updates"));
-            Assert.Equal(0, device.Calls("POST api/appv2/getmenu") - 1);
+            Assert.Equal(1, device.Calls("POST api/appv2/getmenu"));   // the first start only
         }
 
         [Fact]
@@ -84,7 +84,7 @@ namespace SolneVo.Tests
             Assert.Contains("[offline page, base file://", Device.After(output, "link carfinder.offline"));
             Assert.Contains("[web " + u + "render/second?nomenu=1]", Device.After(output, showurl));
             Assert.Contains("[toast Error] Hallo Welt: Gut gemacht", output);
-            Assert.Equal(1, device.Calls("POST api/appv2/getbeaconactions") - 1);
+            Assert.Equal(2, device.Calls("POST api/appv2/getbeaconactions"));   // first start, then reloadheader
             Assert.Contains("[image]  Login  [image]  Registrieren", Device.After(output, "link startpage.app"));
             // a conversion link is recorded, and only its redirect (here the QR scanner, logged out) shows
             Assert.Equal(1, device.Calls("GET render/customercrm/conversion?key=news-qr&redirect=qrscan.app"));
