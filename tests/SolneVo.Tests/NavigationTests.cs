@@ -97,7 +97,13 @@ namespace SolneVo.Tests
             await using var device = await Device.Start();
             device.Run();
             var u = device.CoreUrl;
-            var output = device.Run("menu", "tap Über uns", "link " + u + "render/info/next", "link carfinder.offline", "link " + u + "render/info/other");
+            var conversion = "link " + u + "render/customercrm/conversion?key=web-conv&redirect=voucher.app";
+            var output = device.Run("menu", "tap Über uns", conversion, "back", "link " + u + "render/info/next", "link carfinder.offline", "link " + u + "render/info/other");
+
+            // a conversion link is only called in the background; the page stays where it was
+            Assert.Contains("de/Shoppingcart/Cart", Device.After(output, conversion));   // voucher.app
+            Assert.Contains("[web " + u + "render/info/about?nomenu=1]", Device.After(output, "back"));
+            Assert.Equal(1, device.Calls("GET render/customercrm/conversion?key=web-conv"));
 
             Assert.Contains("[web " + u + "render/info/next]", Device.After(output, "link " + u + "render/info/next"));
             Assert.DoesNotContain("render/info/about", Device.After(output, "link " + u + "render/info/next"));

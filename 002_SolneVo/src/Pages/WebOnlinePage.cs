@@ -2,13 +2,18 @@ namespace SolneVo.Pages
 {
     /// <summary>
     /// Web page at a URL. Its navigation goes on in the page and is only reported to the router,
-    /// which knows this sender and leaves web links to the page itself.
+    /// which knows this sender and leaves web links to the page itself; a conversion link, which
+    /// the router only calls in the background, is not followed by the page.
     /// </summary>
     public class WebOnlinePage : WebViewPage
     {
         public WebOnlinePage(string url) : base(url)
         {
-            webView.Navigating += (sender, e) => LinkTo(e.Url);
+            webView.Navigating += (sender, e) =>
+            {
+                e.Cancel = e.Url.ToLower().Contains("customercrm/conversion");
+                LinkTo(e.Url);
+            };
         }
     }
 }
