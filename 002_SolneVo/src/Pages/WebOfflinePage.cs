@@ -9,13 +9,8 @@ namespace SolneVo.Pages
     public class WebOfflinePage : WebViewPage
     {
         public WebOfflinePage(string html, string key)
-            : base(new HtmlWebViewSource { Html = html, BaseUrl = App.FileSystem.GetBaseUrl(key + ".data/") })
+            : base(new HtmlWebViewSource { Html = html, BaseUrl = App.FileSystem.GetBaseUrl(key + ".data/") }, u => u.StartsWith("http"))
         {
-            webView.Navigating += (sender, e) =>
-            {
-                e.Cancel = e.Url.StartsWith("http");
-                LinkTo(e.Url);
-            };
         }
     }
 }

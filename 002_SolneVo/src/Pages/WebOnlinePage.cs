@@ -7,13 +7,8 @@ namespace SolneVo.Pages
     /// </summary>
     public class WebOnlinePage : WebViewPage
     {
-        public WebOnlinePage(string url) : base(url)
+        public WebOnlinePage(string url) : base(url, u => u.ToLower().Contains("customercrm/conversion"))
         {
-            webView.Navigating += (sender, e) =>
-            {
-                e.Cancel = e.Url.ToLower().Contains("customercrm/conversion");
-                LinkTo(e.Url);
-            };
         }
     }
 }

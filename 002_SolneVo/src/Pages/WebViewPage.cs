@@ -1,16 +1,18 @@
+using System;
 using SolneVo.Controls;
 using Xamarin.Forms;
 
 namespace SolneVo.Pages
 {
     /// <summary>
-    /// A CookieWebView filling the page; its app links go to the router with this page as sender.
+    /// A CookieWebView filling the page; its app links and its navigation go to the router with
+    /// this page as sender. The page does not follow a navigation that keepPage holds.
     /// </summary>
     public abstract class WebViewPage : ContentPage
     {
         protected readonly CookieWebView webView;
 
-        protected WebViewPage(WebViewSource source)
+        protected WebViewPage(WebViewSource source, Func<string, bool> keepPage)
         {
             webView = new CookieWebView
             {
@@ -19,10 +21,15 @@ namespace SolneVo.Pages
                 VerticalOptions = LayoutOptions.FillAndExpand
             };
             webView.Callurl += (sender, e) => LinkTo(e.Url);
+            webView.Navigating += (sender, e) =>
+            {
+                e.Cancel = keepPage(e.Url);
+                LinkTo(e.Url);
+            };
             Content = webView;
         }
 
-        protected void LinkTo(string url)
+        void LinkTo(string url)
         {
             MessagingCenter.Send<Page, string>(this, MasterPage.MSLinkTo, url);
         }
