@@ -13,7 +13,7 @@ namespace SolneVo.Tests
     public sealed class Device : IAsyncDisposable
     {
         public WebApplication Server { get; private set; }
-        public string CoreUrl { get; private set; }
+        public string CoreUrl { get; set; }
         public string DataFolder { get; } = Path.Combine(Path.GetTempPath(), "solnevo-test-" + Guid.NewGuid().ToString("N"));
 
         public static async Task<Device> Start()

@@ -98,7 +98,7 @@ namespace SolneVo.Tests
             device.Run();
             var u = device.CoreUrl;
             var conversion = "link " + u + "render/customercrm/conversion?key=web-conv&redirect=voucher.app";
-            var output = device.Run("menu", "tap Über uns", conversion, "back", "link " + u + "render/info/next", "link carfinder.offline", "link " + u + "render/info/other");
+            var output = device.Run("menu", "tap Über uns", conversion, "back", "link " + u + "render/info/next", "link carfinder.offline", "link " + u + "render/info/other", "link register.app");
 
             // a conversion link is only called in the background; the page stays where it was
             Assert.Contains("de/Shoppingcart/Cart", Device.After(output, conversion));   // voucher.app
@@ -111,6 +111,8 @@ namespace SolneVo.Tests
             Assert.Contains("[offline page", offline);
             // links of an offline page open as a new web page; the offline page stays beneath it
             Assert.Contains("[web " + u + "render/info/other?nomenu=1]", Device.After(output, "link " + u + "render/info/other"));
+            // an app link that expands into a web URL still opens a new page
+            Assert.Contains("[web " + u + "render/Auth/Register?ClientID=1&autologin=1", Device.After(output, "link register.app"));
         }
     }
 }

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -19,6 +22,23 @@ namespace SolneVo.Tests
             var home = Device.LastScreen(output);
             Assert.Contains("Login", home);
             Assert.Contains("Registrieren", home);
+        }
+
+        [Fact]
+        public async Task FirstStartWithoutAnAnsweringServerTriesAgainAfterAPause()
+        {
+            await using var device = await Device.Start();
+            var listener = new TcpListener(IPAddress.Loopback, 0);   // takes each call and closes it unanswered
+            listener.Start();
+            int calls = 0;
+            _ = Task.Run(async () => { while (true) { using var c = await listener.AcceptTcpClientAsync(); Interlocked.Increment(ref calls); } });
+            device.CoreUrl = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/";
+
+            var output = device.Run("wait 6");
+            listener.Stop();
+
+            Assert.Contains("Bitte warten", Device.LastScreen(output));
+            Assert.InRange(calls, 2, 3);
         }
     }
 }

@@ -47,10 +47,11 @@ namespace SolneVo.Controls
 
 				title.Text = me.Title;
 
-				// Only the value 1 turns italics on; nothing here resets it, so a recycled cell
-				// keeps italics once set.
+				// Only the value 1 turns italics on; any other value turns them off again.
 				if (me.IsItalic == 1){
 					title.FontAttributes = FontAttributes.Italic;
+				} else {
+					title.FontAttributes = FontAttributes.None;
 				}
 
 				int height = 0;
@@ -58,9 +59,8 @@ namespace SolneVo.Controls
 
 				if (me.BorderBottom != null)
 				if (me.BorderBottom.Contains ("#") && me.BorderBottom.Contains ("px")) {
-					// Only the first character is read as the height, so "2px #fff" gives 2 while
-					// "12px #fff" gives 1.
-					if (int.TryParse (me.BorderBottom.Substring (0, 1), out height)) {
+					// Everything before "px" is read as the height, so "12px #fff" gives 12.
+					if (int.TryParse (me.BorderBottom.Substring (0, me.BorderBottom.IndexOf ("px")), out height)) {
 						// The colour is everything from the first '#' to the end of the string.
 						color = Helpers.FeUtils.ToColor (me.BorderBottom.Substring (me.BorderBottom.IndexOf ('#')));
 						spacer.IsVisible = true;

@@ -326,9 +326,10 @@ namespace SolneVo.Pages
 
         void PointCounterAnimation()
         {
-            // Only one run at a time. A call during a run is ignored, but the last step reads
-            // Points again, so the label still ends on the latest value.
-            if (PointCounterAnimationIsRunning == false)
+            // Only one run at a time, and only once the header exists and the customer has points.
+            // A call during a run is ignored, but the last step reads Points again, so the label
+            // still ends on the latest value.
+            if (PointCounterAnimationIsRunning == false && firstlineLoggedInPoints != null && App.Sync.loggedInCustomer.Points.HasValue)
             {
                 PointCounterAnimationIsRunning = true;
 

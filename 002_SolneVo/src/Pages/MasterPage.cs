@@ -254,7 +254,7 @@ namespace SolneVo.Pages
                 string redirectUrlAALEnc = "%2Frender%2Fcustomerinfo%2Fshowpage%3Fclientid%3D" + App.appConfig.ClientID + "%26tplname%3Dappwizard2%26reloadheaderafter%3D1%26reloadmenuafter%3D1";
                 // Both return URLs are passed URL-encoded so their own query strings survive as
                 // single parameters of the register URL.
-                await Go(sender, App.appConfig.CoreUrl + "render/Auth/Register?ClientID="+App.appConfig.ClientID + "&autologin=1&returnurl=" + redirectUrlEnc + "&returnurlaal=" + redirectUrlAALEnc);
+                await Go(sender, App.appConfig.CoreUrl + "render/Auth/Register?ClientID="+App.appConfig.ClientID + "&autologin=1&returnurl=" + redirectUrlEnc + "&returnurlaal=" + redirectUrlAALEnc,true);
             }
 
             //VOUCHER

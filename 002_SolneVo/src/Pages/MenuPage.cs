@@ -112,6 +112,7 @@ namespace SolneVo.Pages
 				}
 				else{
 
+					checkinWrapper.IsVisible=true;
 					CheckinScannerIsActive=true;
 					CheckinActivity.IsRunning=true;
 

@@ -244,6 +244,9 @@ namespace SolneVo.Service
                 {
                     foreach (var action in TestBeaconActionsResult.Actions)
                     {
+                        // The action-based key needs no beacon, so it goes even when none of the
+                        // action's beacons is in the core list.
+                        Device.BeginInvokeOnMainThread(() => Settings.RemoveSetting(CreateKeyActionBased(action)));
                         var bList = _BeaconsCore.FindAll(x => action.AssignedBeaconIDs.Contains(x.BeaconID));
                         if (bList != null)
                         {

@@ -263,9 +263,9 @@ namespace SolneVo.Service
 
         public void ChangeLoginStateFromWebview(long? CustomerID, string Token)
         {
-            ResCheck4Updates cheAll = Storage.Get<ResCheck4Updates>("check4updates");
-            // Assumes check4updates has already been stored; before the first sync Get returns
-            // null here.
+            // Before the first sync stores check4updates, an empty one without areas holds the
+            // login state; IsInitialStart still counts it as an initial start.
+            ResCheck4Updates cheAll = Storage.Get<ResCheck4Updates>("check4updates") ?? new ResCheck4Updates { Areas = new List<ResCheck4Updates.Area>() };
             if (cheAll.customerInfo == null) 
             {
                 cheAll.customerInfo = new DatCustomer(); 
@@ -294,7 +294,7 @@ namespace SolneVo.Service
         public bool IsInitialStart()
         {            
             ResCheck4Updates cheAll = Storage.Get<ResCheck4Updates>("check4updates");
-            if (cheAll == null)
+            if (cheAll == null || cheAll.Areas.Count == 0)
             {
                 IsInitialStartLastCheck = true;
                 return IsInitialStartLastCheck;
@@ -315,8 +315,8 @@ namespace SolneVo.Service
 
         async public Task DownloadAll(bool breakAfterCheck4updates = false)
         {
-            // Repeats the full sync while IsInitialStart reports missing area files, so a first
-            // start keeps trying until every area is on disk.
+            // Repeats the full sync, after a pause of 5 seconds, while IsInitialStart reports
+            // missing area files, so a first start keeps trying until every area is on disk.
             do
             {
                 MessagingCenter.Send<SyncImpl, Tuple<int, int>>(this, "ProgressUpdater", new Tuple<int, int>(0, 99));
@@ -419,7 +419,7 @@ namespace SolneVo.Service
                                             }
                                             else
                                             {
-                                                var entryFile = page.ExtFiles.Find(x => x.DownloadUrl == file2DL.DownloadUrl);
+                                                var entryFile = page.ExtFiles?.Find(x => x.DownloadUrl == file2DL.DownloadUrl);
                                                 if (entryFile == null || (entryFile.LastUpdate != file2DL.LastUpdate) || !App.FileSystem.FileExists(localFilePath))
                                                 {
                                                     downloadFile = true;
@@ -439,6 +439,10 @@ namespace SolneVo.Service
                                                 }
                                                 catch (Exception)
                                                 {
+                                                    // The stored page then lacks this file's date and the area
+                                                    // matches no server date, so the next sync fetches the file.
+                                                    file2DL.LastUpdate = null;
+                                                    item.LastUpdate = DateTime.MinValue;
                                                 }
                                             }
                                             MessagingCenter.Send<SyncImpl, Tuple<int, int>>(this, "ProgressUpdater", new Tuple<int, int>(i + iSub, 0));
@@ -457,10 +461,10 @@ namespace SolneVo.Service
                                     {
                                         await App.INSTANCE.ShowToast("Download Fehler", item.Name + " " + StorageError, Plugin.Toasts.ToastNotificationType.Error, 2);
                                     }
-                                    // Stops processing further areas; the new check4updates is
-                                    // still saved below, recording timestamps for areas not
-                                    // fetched, which are refetched only if their files are
-                                    // missing.
+                                    // Stops processing further areas; this one and the later ones
+                                    // are saved below with a date that matches no server date, so
+                                    // the next sync fetches them again.
+                                    foreach (var rest in rCheck4Updates.Areas.Skip(i - 1)) { rest.LastUpdate = DateTime.MinValue; }
                                     break;
                                 }
                                 
@@ -478,6 +482,7 @@ namespace SolneVo.Service
                         }
                     }
                 }
+                if (IsInitialStart()) { await Task.Delay(5000); }
             } while (IsInitialStart());
             MessagingCenter.Send<SyncImpl, Tuple<int, int>>(this, "ProgressUpdater", new Tuple<int, int>(10, 10));
             if (UpdateCompleted != null) { UpdateCompleted(this, EventArgs.Empty); }
