@@ -244,9 +244,10 @@ namespace SolneVo.Service
                 {
                     foreach (var action in TestBeaconActionsResult.Actions)
                     {
-                        // The action-based key needs no beacon, so it goes even when none of the
-                        // action's beacons is in the core list.
-                        Device.BeginInvokeOnMainThread(() => Settings.RemoveSetting(CreateKeyActionBased(action)));
+                        // The action-based key needs no beacon, so it goes once per action, even
+                        // when none of the action's beacons is in the core list.
+                        string keyNew = CreateKeyActionBased(action);
+                        Device.BeginInvokeOnMainThread(() => Settings.RemoveSetting(keyNew));
                         var bList = _BeaconsCore.FindAll(x => action.AssignedBeaconIDs.Contains(x.BeaconID));
                         if (bList != null)
                         {
@@ -254,11 +255,9 @@ namespace SolneVo.Service
                             {
                                 string key = CreateKey(beacon, action);
 
-                                string keyNew = CreateKeyActionBased(action);
                                 Device.BeginInvokeOnMainThread(() =>
                                 {
                                     Settings.RemoveSetting(key);
-                                    Settings.RemoveSetting(keyNew);
                                 });
                             }
                         }
