@@ -130,16 +130,16 @@ namespace SolneVo.Pages
             {
                 // The first recognizer opens resend-verification from ResendMail; the second opens
                 // lost-password from LostPass.
-                var tapToLinkGestureRecognizer1 = new TapGestureRecognizer();
-                tapToLinkGestureRecognizer1.Tapped += Link1_Tapped;
+                var tapToResendMailGestureRecognizer = new TapGestureRecognizer();
+                tapToResendMailGestureRecognizer.Tapped += ResendMail_Tapped;
 
-                var tapToLinkGestureRecognizer2 = new TapGestureRecognizer();
-                tapToLinkGestureRecognizer2.Tapped += Link2_Tapped;
+                var tapToLostPassGestureRecognizer = new TapGestureRecognizer();
+                tapToLostPassGestureRecognizer.Tapped += LostPass_Tapped;
 
 
 
-                ((Label)ResendMail).GestureRecognizers.Add(tapToLinkGestureRecognizer1);
-                ((Label)LostPass).GestureRecognizers.Add(tapToLinkGestureRecognizer2);
+                ResendMail.GestureRecognizers.Add(tapToResendMailGestureRecognizer);
+                LostPass.GestureRecognizers.Add(tapToLostPassGestureRecognizer);
 
             }
 
@@ -217,7 +217,7 @@ namespace SolneVo.Pages
         /// Sends the lost-password page URL, with this app's ClientID, on the "LinkTo" channel for
         /// a subscriber to open.
         /// </summary>
-        private void Link2_Tapped(object sender, EventArgs e)
+        private void LostPass_Tapped(object sender, EventArgs e)
         {
             MessagingCenter.Send<Page, string>(this, "LinkTo", App.appConfig.CoreUrl + "render/auth/lostpass?ClientID=" + App.appConfig.ClientID);
         }
@@ -225,7 +225,7 @@ namespace SolneVo.Pages
         /// <summary>
         /// Same as the lost-password link, but for resending the verification mail.
         /// </summary>
-        private void Link1_Tapped(object sender, EventArgs e)
+        private void ResendMail_Tapped(object sender, EventArgs e)
         {
             MessagingCenter.Send<Page, string>(this, "LinkTo", App.appConfig.CoreUrl + "render/auth/resendverification?ClientID=" + App.appConfig.ClientID);
         }
