@@ -184,7 +184,7 @@ namespace SolneVo.Pages
 
             };
 
-            var btnLogin = new StackLayout {
+            var btnVoucher = new StackLayout {
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(20, 0, 0, 0),
                 Children = {
@@ -196,7 +196,7 @@ namespace SolneVo.Pages
 
             // Texts["HomePoints"] uses the dictionary indexer, so the key must exist or an
             // exception is thrown.
-            var btnRegister = new StackLayout
+            var btnPoints = new StackLayout
             {
                 Orientation = StackOrientation.Horizontal,
                 Padding = new Thickness(0, 0, 0, 0),
@@ -208,13 +208,13 @@ namespace SolneVo.Pages
             };
 
             var tapGestureRecognizerA = new TapGestureRecognizer();
-            btnLogin.GestureRecognizers.Add(tapGestureRecognizerA);
+            btnVoucher.GestureRecognizers.Add(tapGestureRecognizerA);
             tapGestureRecognizerA.Tapped += async (s, e) =>
             {
                 // The press animation (shrink to 70% in 50 ms, restore in 100 ms) finishes before
                 // the link is sent.
-                await btnLogin.ScaleTo(0.7, 50);
-                await btnLogin.ScaleTo(1, 100);
+                await btnVoucher.ScaleTo(0.7, 50);
+                await btnVoucher.ScaleTo(1, 100);
                 
                 // This default is replaced by the server value when that value is non-blank. The
                 // link goes out as a "LinkTo" message with this page as sender.
@@ -227,11 +227,11 @@ namespace SolneVo.Pages
             };
 
             var tapGestureRecognizerB = new TapGestureRecognizer();
-            btnRegister.GestureRecognizers.Add(tapGestureRecognizerB);
+            btnPoints.GestureRecognizers.Add(tapGestureRecognizerB);
             tapGestureRecognizerB.Tapped += async (s, e) =>
             {
-                await btnRegister.ScaleTo(0.7, 50);
-                await btnRegister.ScaleTo(1, 100);
+                await btnPoints.ScaleTo(0.7, 50);
+                await btnPoints.ScaleTo(1, 100);
 
                 string targetLink = "points.app";
                 if (!string.IsNullOrWhiteSpace(App.Sync.Storage.Get<ResHome>("home").OverwriteLinkPoints))
@@ -242,8 +242,8 @@ namespace SolneVo.Pages
             };
 
 
-            grid.Children.Add(btnLogin, 0, 0);
-            grid.Children.Add(btnRegister, 1, 0);
+            grid.Children.Add(btnVoucher, 0, 0);
+            grid.Children.Add(btnPoints, 1, 0);
 
             return grid;
         }
