@@ -104,10 +104,9 @@ namespace SolneVo.Service
                     {
                         if (action.AType == 50)
                         {
-                            string keyLocal = key;
                             // The lock is stored before the notification is sent. Example: a
                             // repeat span of 1 hour blocks the action until one hour from now.
-                            Settings.SetSetting<long>(keyLocal, (DateTime.Now.Add(repeatAction)).Ticks);
+                            Settings.SetSetting<long>(key, (DateTime.Now.Add(repeatAction)).Ticks);
                             sendLocalNotification(action);
                         }
 
@@ -166,26 +165,24 @@ namespace SolneVo.Service
                     c.OptionKey = action.RefOptionKey;
                     c.BeaconName = beacon.Title;
 
-                    var t = await App.Sync.WebApiCallAsync<ReqCheckin, NResponse>("api/appv2/checkin", c);
-                    NResponse x = t;
+                    var res = await App.Sync.WebApiCallAsync<ReqCheckin, NResponse>("api/appv2/checkin", c);
                     // Set to 0 once an answer arrives. The decrement below then ends the loop, and
                     // so does any exception thrown after this point.
                     repeatCheckin = 0;
 
-                    if (x.errors != null && x.errors.Count > 0 && x.errors.ContainsKey("next"))
+                    if (res.errors != null && res.errors.Count > 0 && res.errors.ContainsKey("next"))
                     {
                         // The server sends the next allowed check-in time as ticks. Without it the
                         // lock is set to now, and the next scan may try again.
-                        DateTime next = new DateTime(long.Parse(x.errors["next"]));
-                        nextPossibleCall = next;
+                        nextPossibleCall = new DateTime(long.Parse(res.errors["next"]));
                     }
 
-                    if (x.errors == null)
+                    if (res.errors == null)
                         sendLocalNotification(action);
 
                     Settings.SetSetting<long>(key, nextPossibleCall.Ticks);
 
-                    if (x.errors == null && App.INSTANCE != null)
+                    if (res.errors == null && App.INSTANCE != null)
                     {
                         // UpdateStatus updates the UI, so it is started on the main thread.
                         Device.BeginInvokeOnMainThread(() =>
@@ -239,10 +236,10 @@ namespace SolneVo.Service
         {
             if (_BeaconsCore != null)
             {
-                var TestBeaconActionsResult = App.Sync.Storage.Get<ResBeaconActions>("beaconactions");
-                if (TestBeaconActionsResult != null && TestBeaconActionsResult.Actions != null && TestBeaconActionsResult.Actions.Count > 0)
+                var AllActions = App.Sync.Storage.Get<ResBeaconActions>("beaconactions");
+                if (AllActions != null && AllActions.Actions != null && AllActions.Actions.Count > 0)
                 {
-                    foreach (var action in TestBeaconActionsResult.Actions)
+                    foreach (var action in AllActions.Actions)
                     {
                         // The action-based key needs no beacon, so it goes once per action, even
                         // when none of the action's beacons is in the core list.
