@@ -363,47 +363,47 @@ namespace SolneVo.Service
                                 //Welche Art von Download?
                                 if (item.Name == "menu")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResMenu>("api/appv2/getmenu", reqinit);
-                                    StorageError = Storage.Save2Storage<ResMenu>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResMenu>("api/appv2/getmenu", reqinit);
+                                    StorageError = Storage.Save2Storage<ResMenu>(resArea, item.Name);
                                 }
                                 else if (item.Name == "news")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResNews>("api/appv2/getnews", reqinit);
-                                    StorageError = Storage.Save2Storage<ResNews>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResNews>("api/appv2/getnews", reqinit);
+                                    StorageError = Storage.Save2Storage<ResNews>(resArea, item.Name);
                                 }
                                 else if (item.Name == "statictextandstyles")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResStaticTextAndStyles>("api/appv2/getstatictextandstyles", reqinit);
-                                    StorageError = Storage.Save2Storage<ResStaticTextAndStyles>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResStaticTextAndStyles>("api/appv2/getstatictextandstyles", reqinit);
+                                    StorageError = Storage.Save2Storage<ResStaticTextAndStyles>(resArea, item.Name);
                                 }
                                 else if (item.Name == "home")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResHome>("api/appv2/gethome", reqinit);
-                                    StorageError = Storage.Save2Storage<ResHome>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResHome>("api/appv2/gethome", reqinit);
+                                    StorageError = Storage.Save2Storage<ResHome>(resArea, item.Name);
                                 }
                                 else if (item.Name == "beacons")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResBeacons>("api/appv2/getbeacons", reqinit);
-                                    StorageError = Storage.Save2Storage<ResBeacons>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResBeacons>("api/appv2/getbeacons", reqinit);
+                                    StorageError = Storage.Save2Storage<ResBeacons>(resArea, item.Name);
                                 }
                                 else if (item.Name == "beaconactions")
                                 {
-                                    var reqG = await WebApiCallAsync<NRequest, ResBeaconActions>("api/appv2/getbeaconactions", reqinit);
-                                    StorageError = Storage.Save2Storage<ResBeaconActions>(reqG, item.Name);
+                                    var resArea = await WebApiCallAsync<NRequest, ResBeaconActions>("api/appv2/getbeaconactions", reqinit);
+                                    StorageError = Storage.Save2Storage<ResBeaconActions>(resArea, item.Name);
                                 }
                                 else if (item.Name.EndsWith(".offline"))
                                 {
-                                    var reqG = new ReqHtmlpage();
-                                    reqG.SetBaseData(reqinit);
-                                    reqG.Pagekey = item.Name;
-                                    var rHR = await WebApiCallAsync<NRequest, ResHtmlpage>("api/appv2/gethtmlpage", reqG);
+                                    var reqPage = new ReqHtmlpage();
+                                    reqPage.SetBaseData(reqinit);
+                                    reqPage.Pagekey = item.Name;
+                                    var resPage = await WebApiCallAsync<NRequest, ResHtmlpage>("api/appv2/gethtmlpage", reqPage);
 
                                     // carfinder.offline never downloads its extra files; for other
                                     // pages, each file goes under the page name plus ".data/".
-                                    if (item.Name != "carfinder.offline" && rHR != null && rHR.ExtFiles != null && rHR.ExtFiles.Count > 0)
+                                    if (item.Name != "carfinder.offline" && resPage != null && resPage.ExtFiles != null && resPage.ExtFiles.Count > 0)
                                     {
-                                        MessagingCenter.Send<SyncImpl, Tuple<int, int>>(this, "ProgressUpdater", new Tuple<int, int>(-1, ProgressViewMax + rHR.ExtFiles.Count));
-                                        foreach (var file2DL in rHR.ExtFiles)
+                                        MessagingCenter.Send<SyncImpl, Tuple<int, int>>(this, "ProgressUpdater", new Tuple<int, int>(-1, ProgressViewMax + resPage.ExtFiles.Count));
+                                        foreach (var file2DL in resPage.ExtFiles)
                                         {
                                             iSub++;
                                             bool downloadFile = false;
@@ -449,7 +449,7 @@ namespace SolneVo.Service
                                         }
                                     }
                                     
-                                    StorageError = Storage.Save2Storage<ResHtmlpage>(rHR, item.Name);
+                                    StorageError = Storage.Save2Storage<ResHtmlpage>(resPage, item.Name);
                                 }
                                                                 
                                 // Fehler im Storage?
@@ -543,7 +543,7 @@ namespace SolneVo.Service
                     NoCache = true
                 };
 
-                HttpContent content = new StringContent(JsonConvert.SerializeObject(req).ToString(), System.Text.Encoding.UTF8, "application/json");
+                HttpContent content = new StringContent(JsonConvert.SerializeObject(req), System.Text.Encoding.UTF8, "application/json");
             
                 var response = await client.PostAsync(reqpath, content);
                 if (response.IsSuccessStatusCode)
@@ -575,8 +575,7 @@ namespace SolneVo.Service
                     Timeout = TimeSpan.FromSeconds(10),
                     DefaultRequestHeaders = { CacheControl = new CacheControlHeaderValue { NoCache = true } }
                 };
-                string sResult = await client.GetStringAsync(reqpathAndQuery);
-                return sResult;
+                return await client.GetStringAsync(reqpathAndQuery);
 
             }
             catch (Exception e)
