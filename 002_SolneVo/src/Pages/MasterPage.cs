@@ -168,7 +168,6 @@ namespace SolneVo.Pages
 			// navigation fails.
 			Device.BeginInvokeOnMainThread(()=>{
 				Settings.LastAppStreamClick=App.Sync.loggedInCustomer.AppStreamLastUpdate.Value;
-				DateTime? lastclick = Settings.LastAppStreamClick;
 				AppStreamIcon.Icon=(FileImageSource)ImageSource.FromFile("appstreamnormal.png");
 			});
 
