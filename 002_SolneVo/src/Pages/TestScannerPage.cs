@@ -10,7 +10,7 @@ namespace SolneVo.Pages
     public class TestScannerPage : ContentPage
     {
         public Label lblTitle;
-        public ListView tmplv;
+        public ListView lvBeacons;
 
         /// <summary>
         /// Holds the most recently built page. Each new TestScannerPage replaces it.
@@ -22,7 +22,7 @@ namespace SolneVo.Pages
             lblTitle = new Label { Text = "" };
             // ItemsSource starts as null, so the list stays empty until another piece of code
             // assigns beacons.
-            tmplv = new ListView()
+            lvBeacons = new ListView()
             {
                 ItemsSource = null,
                 HasUnevenRows = true,
@@ -62,7 +62,7 @@ namespace SolneVo.Pages
                 // Add all of the shown elements to the layout
                 Children = {
                     lblTitle,
-                    tmplv
+                    lvBeacons
                 }
             };
             INSTANCE = this;

@@ -272,7 +272,7 @@ namespace SolneVo.Service
                 if (TestScannerPage.INSTANCE != null)
                 {
                     TestScannerPage.INSTANCE.lblTitle.Text = "Lastscan: " + DateTime.Now.ToString("mm:ss");
-                    TestScannerPage.INSTANCE.tmplv.ItemsSource = _BeaconsFound.OrderBy(x => x.Major).ThenBy(x => x.Minor);
+                    TestScannerPage.INSTANCE.lvBeacons.ItemsSource = _BeaconsFound.OrderBy(x => x.Major).ThenBy(x => x.Minor);
                 }
             });
         }
