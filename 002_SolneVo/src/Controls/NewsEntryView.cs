@@ -79,7 +79,7 @@ namespace SolneVo.Controls
 			//---------------------------------- W H I T E (Teaser Top Frame) ------------------------
 
 			// StackLayout (Titel)!White!
-			StackLayout t = new StackLayout {
+			StackLayout stackTitle = new StackLayout {
 				BackgroundColor = App.Sync.Storage.Get<Obvatra.WebApiIntefacesApp.V2.Res.ResHome>("home").ColorTeaserBackground.ToColor(),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				VerticalOptions = LayoutOptions.CenterAndExpand,
@@ -93,7 +93,7 @@ namespace SolneVo.Controls
 			// The bar sits at parent height minus titleHeight; with a 200 high tile and
 			// titleHeight 40 it spans y 160 to 200.
 			relativeLayoutImageFrame.Children.Add(
-				view: t,
+				view: stackTitle,
 				xConstraint: Constraint.RelativeToParent((parent) => { return parent.X;}),
 				yConstraint: Constraint.RelativeToParent((parent) => { return parent.Height-titleHeight;}),
 				widthConstraint: Constraint.RelativeToParent((parent) => { return parent.Width;}),

@@ -56,7 +56,7 @@ namespace SolneVo.Pages
 
             this.Appearing += PushNewsletterSwitchPage_Appearing;
 
-			var stackContent = new StackLayout
+			var stackPush = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal,
 				Spacing = 8,
@@ -72,7 +72,7 @@ namespace SolneVo.Pages
 				}
 			};
 
-			var stackContent2 = new StackLayout
+			var stackNewsletter = new StackLayout
 			{
 				Orientation = StackOrientation.Horizontal,
 				Spacing = 8,
@@ -108,7 +108,7 @@ namespace SolneVo.Pages
 						TextColor=App.appConfig.ColorDefaultForeground,
 						FontFamily = App.appConfig.FontFamilyA
                     },
-                    stackContent,
+                    stackPush,
                     new BoxView
                     {
                         HeightRequest=10
@@ -119,7 +119,7 @@ namespace SolneVo.Pages
 						TextColor=App.appConfig.ColorDefaultForeground,
 						FontFamily = App.appConfig.FontFamilyA
                     },
-                    stackContent2,
+                    stackNewsletter,
                     TextResponse,
                     this.Spinner
                 }
