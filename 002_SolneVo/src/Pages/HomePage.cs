@@ -90,7 +90,7 @@ namespace SolneVo.Pages
             {
                 // The third child is an empty placeholder, so index 2 exists when the tile grid
                 // replaces it below.
-                var h = new StackLayout
+                Content = new StackLayout
                 {
                     VerticalOptions = LayoutOptions.FillAndExpand,
                     Padding = 0,
@@ -100,9 +100,7 @@ namespace SolneVo.Pages
                         newsView,
                         new ContentView()
                     }
-                };                
-
-                Content = h;
+                };
             }
 
             var layout = (StackLayout)Content;
